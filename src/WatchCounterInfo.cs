@@ -134,7 +134,7 @@ namespace lorrevia.com.UCS.Customize
                 tmpCSV[6] = this.CustomKeyStringPattern;
                 tmpCSV[7] = this.CustomValueStringPattern;
                 // The stats type is stored as its number, e.g. Rate is written as "200".
-                tmpCSV[8] = ((int)(this.StatsType)).ToString();
+                tmpCSV[8] = ((int)this.StatsType).ToString();
                 tmpCSV[9] = string.Empty; // 0詰め文字列に対応しないので、以前が破たんしなくするように残す。
                 tmpCSV[10] = string.Empty; // 0詰め文字列に対応しないので、以前が破たんしなくするように残す。
                 tmpCSV[11] = this.CustomWatchCD;
